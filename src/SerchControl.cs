@@ -307,8 +307,8 @@ namespace MusicDownloader
                             size = tempStr.Substring(indexlength, endindex - indexlength);
                     }
                     // The title search starts at endindex, so a file name is only taken after the
-                    // size just read; if no size was found, endindex is still 0 and the search
-                    // starts at the beginning.
+                    // size just read; if no size was found, endindex is 0 (reset after each cut)
+                    // and the search starts at the beginning.
                     if ((titleindex = tempStr.IndexOf("class=\"fname\"", endindex)) == -1)
                     {
                         break;
@@ -338,6 +338,7 @@ namespace MusicDownloader
                     // Drops everything up to the closing tag, so the next pass finds the following
                     // entry instead of the same one again.
                     tempStr = tempStr.Remove(0, endindex);
+                    endindex = 0;
                     if (this.information == false)
                         this.information = true;
                     // At most 10 entries are listed per page; the loop stops once MusicList holds
@@ -442,10 +443,12 @@ namespace MusicDownloader
                 // Rebuilds the post as a print page address from the two values, and its text is
                 // then scanned by the same link finder used for Daum results.
                 uri = "http://blog.naver.com/PostPrint.nhn?blogId=" + temp + "&logNo=" + temp2;
-                web_downloader = new WebClient();
-                web_downloader.Encoding = Encoding.UTF8;
-                web_downloader.DownloadStringCompleted += new DownloadStringCompletedEventHandler(this.Download_StartCallback_FindUri);
-                web_downloader.DownloadStringAsync(new Uri(uri), tilte);
+                // Each post gets its own WebClient: several of these callbacks run at once.
+                WebClient web_post = new WebClient();
+                web_post.Encoding = Encoding.UTF8;
+                web_post.DownloadStringCompleted += new DownloadStringCompletedEventHandler(this.Download_StartCallback_FindUri);
+                web_post.DownloadStringAsync(new Uri(uri), tilte);
+                list_webNaver.Add(web_post);
             }
         }
 
