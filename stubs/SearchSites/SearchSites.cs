@@ -52,6 +52,7 @@ namespace SearchSites
             HttpListenerRequest request = context.Request;
             string host = request.Url.Host;
             string path = request.Url.AbsolutePath;
+            string[] parts = path.Split('/');
             var query = request.QueryString;
             string page = null;
             string[] post;
@@ -68,10 +69,10 @@ namespace SearchSites
                     "http://search.daum.net/search?w=blog&q=", item => "http://blog.daum.net/" + item[1] + "/" + item[2]);
             else if (host == "search.daum.net" && path == "/search")
                 page = "<html><body>" + string.Join("<br>", this.Find("daum", query["q"]).Select(item => item[3])) + "</body></html>";
-            else if (host == "blog.daum.net" && path.Split('/').Length == 3 && (post = this.Post("daum", path.Split('/')[1], path.Split('/')[2])) != null)
+            else if (host == "blog.daum.net" && parts.Length == 3 && (post = this.Post("daum", parts[1], parts[2])) != null)
                 page = "<html><body>" + post[4] + "</body></html>";
-            else if (host == "search.4shared.com" && path.StartsWith("/q/"))
-                page = this.FileList(int.Parse(path.Split('/')[2]), Uri.UnescapeDataString(path.Substring(path.IndexOf('/', 3) + 1)));
+            else if (host == "search.4shared.com" && parts.Length == 4 && parts[1] == "q")
+                page = this.FileList(int.Parse(parts[2]), Uri.UnescapeDataString(parts[3]));
 
             byte[] data = Encoding.UTF8.GetBytes(page ?? "<html><body>Not found</body></html>");
             context.Response.StatusCode = page == null ? 404 : 200;
