@@ -30,8 +30,8 @@ namespace MusicDownloader
             this.tabSerch.TabPages.Add(page);
             this.Controls.Add(this.tabSerch);
             this.Controls.Add(this.btnDownload);
-            // SerchControl starts searching in its constructor and its search thread calls Invoke,
-            // so it is made once the window and its tab page exist.
+            // SerchControl starts searching once it is loaded, and its search thread calls Invoke:
+            // it is made once the window is shown and its tab page is in the TabControl.
             this.Shown += delegate(object sender, EventArgs e)
             {
                 page.Controls.Add(new SerchControl(keyword, option));

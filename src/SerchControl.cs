@@ -52,9 +52,10 @@ namespace MusicDownloader
             txtKeyword.Text = stTimer;
             timer1.Enabled = true;
             lblserchOption.Text += tempStr;
-            // Serch runs off the UI thread, so every control change it makes goes through Invoke.
+            // Serch runs off the UI thread, so every control change it makes goes through Invoke;
+            // Invoke needs the window handle, so the search starts once the control is loaded.
             System.Threading.Thread work = new System.Threading.Thread(new System.Threading.ThreadStart(Serch));
-            work.Start();
+            this.Load += delegate(object sender, EventArgs e) { work.Start(); };
         }
        
         //--------------------이벤트 함수---------------------------

@@ -148,6 +148,18 @@ namespace MusicDownloader.Tests
         }
 
         [Fact]
+        public void SearchStartsOnceTheControlIsLoaded()
+        {
+            TabPage page = (TabPage)this.Search("rain", fourShared).Parent;
+            SerchControl serch = new SerchControl("rain", fourShared);
+            ListBox list = Part<ListBox>(serch, "txtList");
+            Assert.False(Until(() => list.Items.Count > 0, 1));
+
+            page.Controls.Add(serch);
+            Assert.True(Until(() => list.Items.Count == 1));
+        }
+
+        [Fact]
         public void RemoveTakesTheTabAway()
         {
             SerchControl serch = this.Search("rain", fourShared);
