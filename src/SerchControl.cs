@@ -274,8 +274,9 @@ namespace MusicDownloader
         /// </summary>
         private void Download_StartCallback_4Shared(Object sender, DownloadStringCompletedEventArgs e)
         {
-            // A cancelled download shows both page buttons so the user can retry another page.
-            if (e.Cancelled)
+            // A cancelled or failed download shows both page buttons so the user can retry another
+            // page.
+            if (e.Cancelled || e.Error != null)
             {
                 this.timer1.Enabled = false;
                 MethodInvoker errorMsg = null;

@@ -12,7 +12,7 @@ namespace MusicDownloader.Tests
     /// <summary>
     /// SerchControl hosted in a tab page by the example's form, with the search sites' stand-in
     /// (stubs/SearchSites) answering on a free port and reached through the proxy setting. No test
-    /// may reach a failed search: that shows a MessageBox on the search thread.
+    /// may reach a failed blog search: that shows a MessageBox on the search thread.
     /// </summary>
     public class SerchControlTests : IDisposable
     {
@@ -23,13 +23,19 @@ namespace MusicDownloader.Tests
 
         static SerchControlTests()
         {
+            int port = FreePort();
+            SearchSites.Server sites = new SearchSites.Server(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "catalogue.txt"));
+            new Thread(sites.Run) { IsBackground = true }.Start();
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+        }
+
+        private static int FreePort()
+        {
             TcpListener free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            SearchSites.Server sites = new SearchSites.Server(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "catalogue.txt"));
-            new Thread(sites.Run) { IsBackground = true }.Start();
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + port);
+            return port;
         }
 
         public void Dispose()
@@ -114,6 +120,23 @@ namespace MusicDownloader.Tests
             Assert.False(Part<Button>(serch, "btnRight").Visible);
             Assert.False(Part<Button>(serch, "btnLeft").Visible);
             Assert.Equal(new[] { "<선택안됨>", "error" }, serch.DownloadMusic());
+        }
+
+        [Fact]
+        public void FourSharedSearchThatCannotReachTheSiteSaysSoAndOffersThePages()
+        {
+            IWebProxy sites = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + FreePort());
+            try
+            {
+                SerchControl serch = this.Search("love", fourShared);
+                Assert.True(Until(() => Part<TextBox>(serch, "txtKeyword").Text == "Serching error"));
+                Assert.True(Part<Button>(serch, "btnRight").Visible);
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = sites;
+            }
         }
 
         [Fact]
