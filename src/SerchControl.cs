@@ -418,9 +418,8 @@ namespace MusicDownloader
                 }
                 catch (Exception)
                 {
-                    // Reading e.Result throws if the download failed, and that failure removes the
-                    // whole panel.
-                    this.fuc_Remove();
+                    // Reading e.Result throws if the download failed; that post is skipped and the
+                    // other posts' results stay.
                     return;
                 }
 
@@ -480,7 +479,7 @@ namespace MusicDownloader
                 }
                 catch (Exception)
                 {
-                    this.fuc_Remove();
+                    // A page that fails to download is skipped, like one with no music in it.
                     return;
                 }
                 bool status = false;

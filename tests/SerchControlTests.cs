@@ -140,10 +140,12 @@ namespace MusicDownloader.Tests
         }
 
         [Fact]
-        public void NaverSearchListsTheMusicOfEveryMatchingPost()
+        public void NaverSearchListsTheMusicOfEveryMatchingPostAndSkipsADeletedOne()
         {
             SerchControl serch = this.Search("love", naver);
-            Assert.True(Until(() => Part<ListBox>(serch, "txtList").Items.Count == 4));
+            ListBox list = Part<ListBox>(serch, "txtList");
+            Assert.True(Until(() => list.Items.Count == 4));
+            Assert.False(Until(() => list.Items.Count > 4 || serch.IsDisposed, 2));
             Assert.Equal(new[]
             {
                 " First love on the cello | http://media.example.net/cello/first.wma",
@@ -155,12 +157,12 @@ namespace MusicDownloader.Tests
         }
 
         [Fact]
-        public void DaumSearchListsEachMusicLinkUnderItsPostAndNothingForAPostWithout()
+        public void DaumSearchListsEachMusicLinkUnderItsPostAndNothingForAPostWithoutOrDeleted()
         {
             SerchControl serch = this.Search("love", daum);
             ListBox list = Part<ListBox>(serch, "txtList");
             Assert.True(Until(() => list.Items.Count == 4));
-            Assert.False(Until(() => list.Items.Count > 4, 2));
+            Assert.False(Until(() => list.Items.Count > 4 || serch.IsDisposed, 2));
             Assert.Equal(new[]
             {
                 " Love ballads | http://music.example.com/ballads/first.wma",

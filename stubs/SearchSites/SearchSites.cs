@@ -5,6 +5,7 @@
 // (stubs/catalogue.txt, one entry a line, fields split by tabs):
 //   naver or daum   BLOG ID   POST NUMBER   TITLE   BODY (HTML)
 //   4shared         FILE ID   SIZE          NAME
+// A post with no body has been deleted: the search still lists it, and its blog answers 404.
 // Start: mono SearchSites.exe PORT CATALOGUE
 using System;
 using System.Collections.Generic;
@@ -92,7 +93,7 @@ namespace SearchSites
 
         private string[] Post(string site, string blogId, string number)
         {
-            return this.entries.FirstOrDefault(item => item[0] == site && item[1] == blogId && item[2] == number);
+            return this.entries.FirstOrDefault(item => item[0] == site && item[1] == blogId && item[2] == number && item.Length > 4);
         }
 
         /// <summary>
