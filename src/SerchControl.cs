@@ -158,7 +158,7 @@ namespace MusicDownloader
                 XmlDocument xmldoc = new XmlDocument();
                 if (this.option[0] == true)
                 {
-                    xmldoc.Load("http://openapi.naver.com/search?key=" + naverapikey + "&display=10&start=1&target=blog&sort=sim&query=" + this.keyword);
+                    xmldoc.Load("http://openapi.naver.com/search?key=" + naverapikey + "&display=10&start=1&target=blog&sort=sim&query=" + Uri.EscapeDataString(this.keyword));
                     XmlNodeList list_link = xmldoc.GetElementsByTagName("link");
                     XmlNodeList list_title = xmldoc.GetElementsByTagName("title");
                     int k = 0;
@@ -176,7 +176,7 @@ namespace MusicDownloader
                 }
                 if (this.option[1] == true)
                 {
-                    xmldoc.Load("http://apis.daum.net/search/blog?apikey=" + daumapikey + "&result=20&output=xml&q=" + this.keyword + "&");
+                    xmldoc.Load("http://apis.daum.net/search/blog?apikey=" + daumapikey + "&result=20&output=xml&q=" + Uri.EscapeDataString(this.keyword) + "&");
                     XmlNodeList list_link = xmldoc.GetElementsByTagName("link");
                     XmlNodeList list_title = xmldoc.GetElementsByTagName("title");
                     int k = 0;
@@ -196,7 +196,7 @@ namespace MusicDownloader
                 if (this.option[2] == true)
                 {
                     // num is the current page; 4Shared is the only search that uses it.
-                    this.Find4Shared("http://search.4shared.com/q/" + this.num + "/" + this.keyword);
+                    this.Find4Shared("http://search.4shared.com/q/" + this.num + "/" + Uri.EscapeDataString(this.keyword));
                 }
             }
             catch (WebException)

@@ -52,7 +52,8 @@ namespace SearchSites
         {
             HttpListenerRequest request = context.Request;
             string host = request.Url.Host;
-            string path = request.Url.AbsolutePath;
+            // From the raw request line: Url has escapes such as %2F and %23 in the path undone.
+            string path = new Uri(request.Url, request.RawUrl).AbsolutePath;
             string[] parts = path.Split('/');
             var query = request.QueryString;
             string page = null;
