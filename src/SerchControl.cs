@@ -117,8 +117,6 @@ namespace MusicDownloader
         /// <param name="size">파일 사이즈</param>
         public void AddList(string title, string source, string size)
         {
-            MethodInvoker ps = null;
-            MethodInvoker asdf = null;
             // Callbacks from several WebClients and the search thread can call this at once; the
             // lock keeps the number and the list entry in step.
             lock (this)
@@ -127,13 +125,13 @@ namespace MusicDownloader
             if (this.timer1.Enabled == true)
             {
                     this.timer1.Enabled = false;
-                    if (ps == null) ps = delegate()
+                    MethodInvoker ps = delegate()
                     {
                         txtKeyword.Text = "Find Music";
                     };
                     this.Invoke(ps);
             }
-            if (asdf == null) asdf = delegate()
+            MethodInvoker asdf = delegate()
             {
                     // The source goes into MusicList and the text into txtList in the same step,
                     // so a ListBox index always equals the MusicList index that DownloadMusic
@@ -203,8 +201,7 @@ namespace MusicDownloader
             {
                 MessageBox.Show("can't connet internet");
                 this.timer1.Enabled = false;
-                MethodInvoker errorMsg = null;
-                if (errorMsg == null) errorMsg = delegate()
+                MethodInvoker errorMsg = delegate()
                 {
                     this.txtKeyword.Text = "Serching error";
                 };
@@ -214,8 +211,7 @@ namespace MusicDownloader
             {
                 MessageBox.Show(except.Message);
                 this.timer1.Enabled = false;
-                MethodInvoker errorMsg = null;
-                if (errorMsg == null) errorMsg = delegate()
+                MethodInvoker errorMsg = delegate()
                 {
                     this.txtKeyword.Text = "Serching error";
                 };
@@ -279,8 +275,7 @@ namespace MusicDownloader
             if (e.Cancelled || e.Error != null)
             {
                 this.timer1.Enabled = false;
-                MethodInvoker errorMsg = null;
-                if (errorMsg == null) errorMsg = delegate()
+                MethodInvoker errorMsg = delegate()
                     {
                         this.txtKeyword.Text = "Serching error";
                         this.btnLeft.Visible = true;
@@ -355,8 +350,7 @@ namespace MusicDownloader
                 // only when this page found something.
                 if (this.num != 1)
                 {
-                    MethodInvoker SerchNextParm = null;
-                    if (SerchNextParm == null) SerchNextParm = delegate()
+                    MethodInvoker SerchNextParm = delegate()
                         {
                             this.btnLeft.Visible = true;
                         };
@@ -368,9 +362,7 @@ namespace MusicDownloader
                 }
                 else
                 {
-                    MethodInvoker SerchPrevParm = null;
-
-                    if (SerchPrevParm == null) SerchPrevParm = delegate()
+                    MethodInvoker SerchPrevParm = delegate()
                         {
                             this.btnRight.Visible = true;
                         };
@@ -400,8 +392,7 @@ namespace MusicDownloader
             if (e.Cancelled)
             {
                 this.timer1.Enabled = false;
-                MethodInvoker errorMsg = null;
-                if (errorMsg == null) errorMsg = delegate()
+                MethodInvoker errorMsg = delegate()
                 {
                     txtKeyword.Text = "Serching error";
                 };
@@ -461,8 +452,7 @@ namespace MusicDownloader
             if (e.Cancelled)
             {
                 this.timer1.Enabled = false;
-                MethodInvoker errorMsg = null;
-                if (errorMsg == null) errorMsg = delegate()
+                MethodInvoker errorMsg = delegate()
                 {
                     txtKeyword.Text = "Serching error";
                 };
