@@ -39,19 +39,19 @@ namespace MusicDownloader
             btnLeft.Visible = false;
             btnRight.Visible = false;
 
-            string tempStr;
+            string siteName;
             // Blog searches are not paged, so the page number label is hidden for them.
             if (option[0] == true || option[1] == true)
             {
                 this.lbNum.Visible = false;
-                tempStr = "Meta Blog";
+                siteName = "Meta Blog";
             }
             else
-                tempStr = "4Shread.com";
+                siteName = "4Shread.com";
 
             txtKeyword.Text = stTimer;
             timer1.Enabled = true;
-            lblserchOption.Text += tempStr;
+            lblserchOption.Text += siteName;
             // Serch runs off the UI thread, so every control change it makes goes through Invoke;
             // Invoke needs the window handle, so the search starts once the control is loaded.
             System.Threading.Thread work = new System.Threading.Thread(new System.Threading.ThreadStart(Serch));
@@ -125,13 +125,13 @@ namespace MusicDownloader
             if (this.timer1.Enabled == true)
             {
                     this.timer1.Enabled = false;
-                    MethodInvoker ps = delegate()
+                    MethodInvoker findMusicMsg = delegate()
                     {
                         txtKeyword.Text = "Find Music";
                     };
-                    this.Invoke(ps);
+                    this.Invoke(findMusicMsg);
             }
-            MethodInvoker asdf = delegate()
+            MethodInvoker addEntry = delegate()
             {
                     // The source goes into MusicList and the text into txtList in the same step,
                     // so a ListBox index always equals the MusicList index that DownloadMusic
@@ -142,7 +142,7 @@ namespace MusicDownloader
                     else
                         txtList.Items.Add(MusicList.Count + "> " + title);
             };
-            this.Invoke(asdf);
+            this.Invoke(addEntry);
             }
         }
 
@@ -185,8 +185,7 @@ namespace MusicDownloader
                         title = title.Replace("<b>", "");
                         title = title.Replace("</b>", "");
                         title = title.Replace("*", "");
-                        string temp = item.InnerText;
-                        FindDaumBlog(temp, title);
+                        FindDaumBlog(item.InnerText, title);
                         k++;
                     }
 
@@ -291,7 +290,7 @@ namespace MusicDownloader
                 string size = "";
                 int indexlength;
                 int titleindex;
-                int width;
+                int linkEnd;
                 int endindex = 0;
                 while (true)
                 {
@@ -314,23 +313,23 @@ namespace MusicDownloader
                     {
                         break;
                     }
-                    if ((width = tempStr.IndexOf("htm", indexlength)) == -1)
+                    if ((linkEnd = tempStr.IndexOf("htm", indexlength)) == -1)
                     {
                         break;
                     }
                     // Moves past "htm" so the link keeps its full ending; for a link starting at
-                    // 100 with "htm" at 140, width becomes 143 and the link is 43 characters.
-                    width += 3;
-                    if ((titleindex = tempStr.IndexOf(">", width)) == -1)
+                    // 100 with "htm" at 140, linkEnd becomes 143 and the link is 43 characters.
+                    linkEnd += 3;
+                    if ((titleindex = tempStr.IndexOf(">", linkEnd)) == -1)
                     {
                         break;
                     }
                     titleindex += 1;
-                    if ((endindex = tempStr.IndexOf("</a>", width)) == -1)
+                    if ((endindex = tempStr.IndexOf("</a>", linkEnd)) == -1)
                     {
                         break;
                     }
-                    SongUri = tempStr.Substring(indexlength, width - indexlength);
+                    SongUri = tempStr.Substring(indexlength, linkEnd - indexlength);
                     songName = tempStr.Substring(titleindex, endindex - titleindex);
                     // Drops everything up to the closing tag, so the next pass finds the following
                     // entry instead of the same one again.
@@ -350,11 +349,11 @@ namespace MusicDownloader
                 // only when this page found something.
                 if (this.num != 1)
                 {
-                    MethodInvoker SerchNextParm = delegate()
+                    MethodInvoker SerchPrevParm = delegate()
                         {
                             this.btnLeft.Visible = true;
                         };
-                    this.Invoke(SerchNextParm);
+                    this.Invoke(SerchPrevParm);
                 }
                 if (this.information == false)  //결과가 하나도 없는 경우
                 {
@@ -362,11 +361,11 @@ namespace MusicDownloader
                 }
                 else
                 {
-                    MethodInvoker SerchPrevParm = delegate()
+                    MethodInvoker SerchNextParm = delegate()
                         {
                             this.btnRight.Visible = true;
                         };
-                    this.Invoke(SerchPrevParm);
+                    this.Invoke(SerchNextParm);
                 }
             }
         }
@@ -400,11 +399,11 @@ namespace MusicDownloader
             }
             else
             {
-                string tilte;
+                string title;
                 string tempStr;
                 try
                 {
-                    tilte = e.UserState as string;
+                    title = e.UserState as string;
                     tempStr = e.Result;
                 }
                 catch (Exception)
@@ -430,16 +429,16 @@ namespace MusicDownloader
                 // Takes blogId from between the first '=' and the first '&', and logNo from after
                 // the last '='; for "...NBlogMain.nhn?blogId=abc&logNo=123" this gives "abc" and
                 // "123".
-                string temp = uri.Substring(uri.IndexOf("=") + 1, uri.IndexOf("&") - uri.IndexOf("=") - 1);
-                string temp2 = uri.Substring(uri.LastIndexOf("=") + 1);
+                string blogId = uri.Substring(uri.IndexOf("=") + 1, uri.IndexOf("&") - uri.IndexOf("=") - 1);
+                string logNo = uri.Substring(uri.LastIndexOf("=") + 1);
                 // Rebuilds the post as a print page address from the two values, and its text is
                 // then scanned by the same link finder used for Daum results.
-                uri = "http://blog.naver.com/PostPrint.nhn?blogId=" + temp + "&logNo=" + temp2;
+                uri = "http://blog.naver.com/PostPrint.nhn?blogId=" + blogId + "&logNo=" + logNo;
                 // Each post gets its own WebClient: several of these callbacks run at once.
                 WebClient web_post = new WebClient();
                 web_post.Encoding = Encoding.UTF8;
                 web_post.DownloadStringCompleted += new DownloadStringCompletedEventHandler(this.Download_StartCallback_FindUri);
-                web_post.DownloadStringAsync(new Uri(uri), tilte);
+                web_post.DownloadStringAsync(new Uri(uri), title);
                 list_webNaver.Add(web_post);
             }
         }
@@ -460,11 +459,11 @@ namespace MusicDownloader
             }
             else
             {
-                string tilte;
+                string title;
                 string tempStr;
                 try
                 {
-                    tilte = e.UserState as string; //파일의 이름 저장
+                    title = e.UserState as string; //파일의 이름 저장
                     tempStr = e.Result;   //다운로드 받은 텍스트
                 }
                 catch (Exception)
@@ -513,7 +512,7 @@ namespace MusicDownloader
                     status= false;
                     if (SongUri != "")
                     {
-                        AddList(tilte, SongUri, "");
+                        AddList(title, SongUri, "");
                     }
                     else
                     {
@@ -532,23 +531,23 @@ namespace MusicDownloader
         /// <returns>string[0] = 제목, string[1] = URI</returns>
         public string[] DownloadMusic()
         {
-            string[] temp;
+            string[] music;
             if (txtList.SelectedIndex >= 0)
             {
                 string str = txtList.SelectedItem.ToString();
                 // Splits on '>' from the "n>" prefix and takes the part after it; a title holding
                 // '>' keeps only its first part.
-                string[] temp_str = str.Split('>');
+                string[] parts = str.Split('>');
                 int index = txtList.SelectedIndex;
-                temp = new string[]{temp_str[1] , MusicList[index]};
+                music = new string[]{parts[1] , MusicList[index]};
             }
             else
             {
                 // With no selection a fixed pair is returned, and the second element is the
                 // literal "error" rather than a link.
-                temp = new string[] {"<선택안됨>", "error"};
+                music = new string[] {"<선택안됨>", "error"};
             }
-            return temp;
+            return music;
         }
 
         /// <summary>
