@@ -335,8 +335,7 @@ namespace MusicDownloader
                     // entry instead of the same one again.
                     tempStr = tempStr.Remove(0, endindex);
                     endindex = 0;
-                    if (this.information == false)
-                        this.information = true;
+                    this.information = true;
                     // At most 10 entries are listed per page; the loop stops once MusicList holds
                     // 10.
                     if (this.MusicList.Count != 10)
